@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows a smoothed frame time; each frame moves the average 10% toward the latest delta.
+/// </summary>
+public class FPSDisplay : MonoBehaviour
+{
+    float deltaTime;
+
+    void Update()
+    {
+        deltaTime += (Time.deltaTime - deltaTime)*0.1f;
+    }
+
+    void OnGUI()
+    {
+        int w = Screen.width, h = Screen.height;
+
+        GUIStyle style = new GUIStyle();
+
+        // Text height is 2% of the screen, e.g. 21 px on a 1080-pixel screen after integer
+        // division.
+        Rect rect = new Rect(0, 0, w, h*2/100);
+        style.alignment = TextAnchor.UpperLeft;
+        style.fontSize = h*2/100;
+        style.normal.textColor = new Color (1.0f, 1.0f, 1.0f, 1.0f);
+        float msec = deltaTime*1000.0f;
+        float fps = 1.0f/deltaTime;
+        string text = string.Format ("{0:0.0} ms ({1:0.} fps)", msec, fps);
+        GUI.Label(rect, text, style);
+    }
+}
