@@ -17,7 +17,7 @@ public class AdMobMy : MonoBehaviour
     {
         // Shown only once the menu is in the Game state, and the flag is cleared so each loaded ad
         // shows once. MenuSlideController must sit on this GameObject.
-        if (m_NeedShow && gameObject.GetComponent<MenuSlideController>().GetMenuState() == MenuSlideController.MenuState.Game)
+        if (m_NeedShow && gameObject.GetComponent<MenuSlideController>().GetMenuState() == MenuSlideController.MenuState.InGame)
         {
             m_Interstitial.Show();
 

@@ -173,7 +173,7 @@ public class ComputerAi {
         straightSegment.VecStart = pos.VecStart;
         straightSegment.VecDirection = CalcHelper.Orthogonal(target0.VecDirection);
         straightSegment.VecDirection.Normalize();
-        CalcHelper.Scale(straightSegment.VecDirection, CalcHelper.Length2(pos.VecDirection));
+        straightSegment.VecDirection = CalcHelper.Scale(straightSegment.VecDirection, CalcHelper.Length2(pos.VecDirection));
         longSegment.Intersect(straightSegment);
         var t1 = longSegment.T1;
         var t2 = longSegment.T2;
@@ -299,7 +299,7 @@ public class ComputerAi {
         // 1), normalised to about (0.707, 0.707), so T1 stays a distance.
         relDirection[s_BackLeft].VecDirection[0] = PlayerMoto.DirsX[dirLeft] - PlayerMoto.DirsX[localDirection];
         relDirection[s_BackLeft].VecDirection[1] = PlayerMoto.DirsY[dirLeft] - PlayerMoto.DirsY[localDirection];
-        CalcHelper.Normalise2(relDirection[s_BackLeft].VecDirection);
+        relDirection[s_BackLeft].VecDirection = CalcHelper.Normalise2(relDirection[s_BackLeft].VecDirection);
 
         m_Front = s_FltMax;
         m_Left = s_FltMax;

@@ -54,8 +54,8 @@ public class CreateGameController : MonoBehaviour
 
     public void Init()
     {
-        InitComboByEnum(ComboSpeed, typeof(SpeedType), KeySpeed, (int)SpeedType.Normal);
-        InitComboByEnum(ComboSize, typeof(ArenaSizeType), KeySize, (int)ArenaSizeType.Normal);
+        InitComboByEnum(ComboSpeed, typeof(SpeedType), KeySpeed, (int)SpeedType.Medium);
+        InitComboByEnum(ComboSize, typeof(ArenaSizeType), KeySize, (int)ArenaSizeType.Medium);
         InitComboByEnum(ComboBots, typeof(BotsType), KeyBots, (int)BotsType.NoBots);
 
         InputName.text = string.Format("game" + ValsHelper.GetRandName(5));

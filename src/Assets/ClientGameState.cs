@@ -667,7 +667,7 @@ namespace Assets
             m_MsgCounter = msg.MsgNumber;
 
             // The first prepare message builds the arena. Later rounds reuse it.
-            if (m_GameState == ClientStateEnum.Unset)
+            if (m_GameState == ClientStateEnum.NotInGame)
             {
                 CreateLevel();
             }
@@ -728,7 +728,7 @@ namespace Assets
             }
             // A client with no state that receives race data joined mid-match. It builds the whole
             // level and only watches until the match ends.
-            if (m_GameState == ClientStateEnum.Unset)
+            if (m_GameState == ClientStateEnum.NotInGame)
             {
                 gameObject.GetComponent<InGameScreenController>().SetLabel("Wait for the end of the match");
                 m_GameState = ClientStateEnum.Spec;

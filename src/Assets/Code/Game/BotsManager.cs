@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Code.Enums;
-using Assets.Scripts.Game.Player.LocalPlayer;
 
 namespace Assets.Code.Game
 {
