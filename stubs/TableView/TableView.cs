@@ -1,6 +1,7 @@
 // Stand-in for the Tacticsoft TableView asset (a scrolling UI list that recycles its row cells).
 // Not its makers' code: written from this project's callers. Setting dataSource shows every row at
-// once (no scrolling, no layout): the shown rows are the table's active children, in row order.
+// once, stacked by the rows' heights (no scrolling): the shown rows are the table's active
+// children, in row order.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -55,10 +56,14 @@ namespace Tacticsoft
             m_Shown.Clear();
 
             var rows = source == null ? 0 : source.GetNumberOfRowsForTableView(this);
+            var top = 0f;
             for (var row = 0; row < rows; row++)
             {
                 var cell = source.GetCellForRowInTableView(this, row);
                 cell.transform.SetParent(transform);
+                // Rows stack downwards by the heights the source gives.
+                cell.transform.position = new Vector3(0, top, 0);
+                top -= source.GetHeightForRowInTableView(this, row);
                 cell.gameObject.SetActive(true);
                 m_Shown.Add(cell);
             }

@@ -38,9 +38,11 @@ namespace Assets.Code.Game
             return new GameProps
             {
                 MaxPlayers = room.maxPlayers,
-                BotsType = (BotsType) ReadIndex(props[s_BotsKey], Enum.GetNames(typeof (BotsType)).Length),
-                Size = s_Sizes[ReadIndex(props[s_SizeKey], s_Sizes.Length)],
-                Speed = s_Speeds[ReadIndex(props[s_SpeedKey], s_Speeds.Length)]
+                // The values are the enums that CreateGameController gives, or the numbers SetProps
+                // writes; a missing one reads as 0.
+                BotsType = (BotsType) Convert.ToInt32(props[s_BotsKey]),
+                Size = s_Sizes[Convert.ToInt32(props[s_SizeKey])],
+                Speed = s_Speeds[Convert.ToInt32(props[s_SpeedKey])]
             };
         }
 
@@ -51,15 +53,6 @@ namespace Assets.Code.Game
             h[s_SizeKey] = (int) size;
             h[s_SpeedKey] = (int) speed;
             room.SetCustomProperties(h);
-        }
-
-        /// <summary>
-        /// The value may be the enum itself or a number; a missing one reads as 0 and one out of
-        /// range as the nearest end.
-        /// </summary>
-        private static int ReadIndex(object val, int count)
-        {
-            return Math.Min(Math.Max(Convert.ToInt32(val), 0), count - 1);
         }
     }
 }
