@@ -18,4 +18,18 @@ public class ConnectTests
         Assert.Matches("^Player[A-Za-z0-9]{3}$", name);
         Assert.Equal(name, PhotonNetwork.playerName);
     }
+
+    [Fact]
+    public void ALostConnectionReconnectsWithANote()
+    {
+        var scene = new TestScene();
+        scene.Connect();
+
+        PhotonServer.DropConnection();
+        scene.Frames(5);
+
+        Assert.Contains("Connection fail", scene.Text("Messages"));
+        Assert.Equal(ConnectionState.Connected, PhotonNetwork.connectionState);
+        Assert.True(PhotonNetwork.insideLobby);
+    }
 }
