@@ -24,11 +24,7 @@ public class InGameScreenTests
     public void TheScreenShowsLightsNotesTheStatsAndTheMenu()
     {
         var scene = new TestScene();
-        var props = new Hashtable { { "SizeKey", 0 }, { "SpeedKey", 0 }, { "BotsKey", 0 }, { "KeyGameStat", "1;Host;2;1." } };
-        PhotonServer.OpenRoom("hosted", 3, props);
-        scene.Connect();
-        scene.Click("Join");
-        scene.Frames(2);
+        scene.JoinHostedRoom(3, new Hashtable { { "SizeKey", 0 }, { "SpeedKey", 0 }, { "BotsKey", 0 }, { "KeyGameStat", "1;Host;2;1." } });
 
         PlayMatchTests.FromMaster(scene, new ServerPrepareGameMessage { MsgNumber = 1 });
         scene.Frames(1);

@@ -9,9 +9,14 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// </summary>
 public class JoinGameTests
 {
+    public static Hashtable Props()
+    {
+        return new Hashtable { { "SizeKey", 0 }, { "SpeedKey", 2 }, { "BotsKey", 1 } };
+    }
+
     public static void OpenRoom(string name, int maxPlayers)
     {
-        PhotonServer.OpenRoom(name, maxPlayers, new Hashtable { { "SizeKey", 0 }, { "SpeedKey", 2 }, { "BotsKey", 1 } });
+        PhotonServer.OpenRoom(name, maxPlayers, Props());
     }
 
     /// <summary>

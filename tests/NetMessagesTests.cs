@@ -64,17 +64,11 @@ public class NetMessagesTests
     }
 
     /// <summary>
-    /// Connects and joins, from the join screen, the room that another player ("Host") opened: we are no master.
+    /// Joins the room that another player ("Host") opened: small, slow, no bots.
     /// </summary>
     internal static void JoinHostRoom(TestScene scene)
     {
-        scene.Connect();
-        PhotonServer.OpenRoom("HostGame", 4, new Hashtable { { "BotsKey", 0 }, { "SizeKey", 0 }, { "SpeedKey", 0 } });
-        scene.Frames(2);
-        scene.Click("Join");
-        scene.Frames(2);
-        Assert.True(PhotonNetwork.inRoom);
-        Assert.False(PhotonNetwork.isMasterClient);
+        scene.JoinHostedRoom(4, new Hashtable { { "BotsKey", 0 }, { "SizeKey", 0 }, { "SpeedKey", 0 } });
     }
 
     /// <summary>

@@ -87,10 +87,7 @@ public class PlayMatchTests
     public void ALateJoinerWatchesAndTapsSwitchTheWatchedRider()
     {
         var scene = new TestScene();
-        JoinGameTests.OpenRoom("hosted", 2);
-        scene.Connect();
-        scene.Click("Join");
-        scene.Frames(2);
+        scene.JoinHostedRoom(2, JoinGameTests.Props());
 
         FromMaster(scene, Round(1, PlayerStateEnum.Live));
         scene.Frames(1);

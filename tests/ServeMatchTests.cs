@@ -57,11 +57,7 @@ public class ServeMatchTests
     public void WeTakeOverWhenTheMasterLeaves()
     {
         var scene = new TestScene();
-        JoinGameTests.OpenRoom("hosted", 2);
-        scene.Connect();
-        scene.Click("Join");
-        scene.Frames(2);
-        Assert.False(PhotonNetwork.isMasterClient);
+        scene.JoinHostedRoom(2, JoinGameTests.Props());
 
         PhotonServer.Depart("Host");
         scene.Frames(3);

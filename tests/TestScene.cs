@@ -74,6 +74,20 @@ public class TestScene
     }
 
     /// <summary>
+    /// Another player ("Host") opens a room with these properties; we connect and join it from the
+    /// join screen, so we are no master.
+    /// </summary>
+    public void JoinHostedRoom(int maxPlayers, ExitGames.Client.Photon.Hashtable props)
+    {
+        PhotonServer.OpenRoom("hosted", maxPlayers, props);
+        Connect();
+        Click("Join");
+        Frames(2);
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.False(PhotonNetwork.isMasterClient);
+    }
+
+    /// <summary>
     /// Connects, then creates a game from the create screen with the given items picked.
     /// </summary>
     public void CreateGame(int maxPlayers, int botsItem)
