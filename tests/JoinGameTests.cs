@@ -9,12 +9,12 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// </summary>
 public class JoinGameTests
 {
-    public static Hashtable Props()
+    internal static Hashtable Props()
     {
         return new Hashtable { { "SizeKey", 0 }, { "SpeedKey", 2 }, { "BotsKey", 1 } };
     }
 
-    public static void OpenRoom(string name, int maxPlayers)
+    internal static void OpenRoom(string name, int maxPlayers)
     {
         PhotonServer.OpenRoom(name, maxPlayers, Props());
     }
@@ -22,7 +22,7 @@ public class JoinGameTests
     /// <summary>
     /// The cells a table shows, in row order.
     /// </summary>
-    public static T[] Rows<T>(TestScene scene, string table)
+    internal static T[] Rows<T>(TestScene scene, string table)
     {
         var t = scene.Find<Transform>(table);
         return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponent<T>()).ToArray();

@@ -12,7 +12,7 @@ using Position = Assets.ServerInGameMessage.Position;
 /// </summary>
 public class PlayMatchTests
 {
-    public static GameObject[] Objects(string name)
+    internal static GameObject[] Objects(string name)
     {
         return EngineLoop.SceneObjects().Where(g => g.name == name).ToArray();
     }
@@ -20,7 +20,7 @@ public class PlayMatchTests
     /// <summary>
     /// The master's message as this client reads it from Photon.
     /// </summary>
-    public static void FromMaster(TestScene scene, object msg)
+    internal static void FromMaster(TestScene scene, object msg)
     {
         var stream = new PhotonStream(true);
         MessageManagerSingleton.Instance.SerializeMessage(msg, stream);
