@@ -28,9 +28,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        WindowsPlayer,
-        Android,
-        IPhonePlayer
+        Android
     }
 
     public static class Application
@@ -48,8 +46,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
-        Return,
         Escape,
         Tab,
         Menu

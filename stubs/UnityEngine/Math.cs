@@ -102,11 +102,6 @@ namespace UnityEngine
             return new Vector3(a.x * d, a.y * d, a.z * d);
         }
 
-        public static Vector3 operator *(float d, Vector3 a)
-        {
-            return a * d;
-        }
-
         public static Vector3 operator /(Vector3 a, float d)
         {
             return new Vector3(a.x / d, a.y / d, a.z / d);
@@ -236,11 +231,6 @@ namespace UnityEngine
             get { return new Color(1, 1, 1); }
         }
 
-        public static Color black
-        {
-            get { return new Color(0, 0, 0); }
-        }
-
         public float this[int index]
         {
             get { return index == 0 ? r : index == 1 ? g : index == 2 ? b : index == 3 ? a : throw new IndexOutOfRangeException(); }
@@ -316,19 +306,9 @@ namespace UnityEngine
     {
         private static readonly System.Random s_Rand = new System.Random();
 
-        public static float value
-        {
-            get { return (float)s_Rand.NextDouble(); }
-        }
-
         public static int Range(int min, int max)
         {
             return s_Rand.Next(min, max);
-        }
-
-        public static float Range(float min, float max)
-        {
-            return min + value * (max - min);
         }
     }
 }

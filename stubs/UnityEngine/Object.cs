@@ -419,7 +419,7 @@ namespace UnityEngine
             s_Destroys.Add(new KeyValuePair<Object, float>(obj, time));
         }
 
-        internal static void Call(Component comp, string method, params object[] args)
+        internal static void Call(Component comp, string method)
         {
             var mb = comp as MonoBehaviour;
             if (mb == null)
@@ -442,7 +442,7 @@ namespace UnityEngine
             }
             try
             {
-                info.Invoke(comp, args);
+                info.Invoke(comp, null);
             }
             catch (TargetInvocationException e)
             {

@@ -159,9 +159,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        MiddleCenter
+        UpperLeft
     }
 
     public class GUIStyleState
