@@ -19,18 +19,6 @@ namespace Assets
         private const float s_TimeToStart = 3.0f;
 
         /// <summary>
-        /// Arena border rows as in ClientGameState.InitWalls: a unit-square start corner and a unit
-        /// direction, scaled by the size and centred on the origin.
-        /// </summary>
-        private static readonly float[,] s_Walls =
-        {
-            {0.0f, 0.0f, 1.0f, 0.0f},
-            {1.0f, 0.0f, 0.0f, 1.0f},
-            {1.0f, 1.0f, -1.0f, 0.0f},
-            {0.0f, 1.0f, 0.0f, -1.0f},
-        };
-
-        /// <summary>
         /// One is picked at random for each round's floor and walls.
         /// </summary>
         private static readonly Color[] s_LevelColors =
@@ -49,7 +37,6 @@ namespace Assets
         private int m_MsgNumber;
         private string m_WinnerName;
         private GameProps m_Props;
-        private Segment[] m_Walls;
         private BotsManager m_Bots;
         private List<PlayerMoto> m_Players;
 
@@ -66,7 +53,6 @@ namespace Assets
         public void StartPrepareGame()
         {
             m_Props = PhotonMy.GetGameProps();
-            m_Walls = CreateWalls(m_Props.Size);
             m_Bots = new BotsManager(PhotonMy);
             m_Players = null;
             m_WinnerName = null;
@@ -133,18 +119,21 @@ namespace Assets
             var riders = PhotonMy.GetPlayers()
                                  .Select((p, i) => new PlayerMoto(m_Props, i, p.ID) {Name = p.name})
                                  .ToList();
-            m_Bots.InitBots(riders, m_Walls);
+            m_Bots.InitBots(riders, ClientGameState.Walls);
             return riders;
         }
 
         private void DoInGame()
         {
+            // The arena border is the one this client's ClientGameState built from the first
+            // prepare message, from the same props.
+            var walls = ClientGameState.Walls;
             var riders = m_Players.ToArray();
             m_Bots.DoComputer(m_Players, Time.time);
             foreach (var pl in riders)
             {
-                pl.ProcessSpeed(m_Walls, riders);
-                pl.DoMovement(m_Walls, riders, true);
+                pl.ProcessSpeed(walls, riders);
+                pl.DoMovement(walls, riders, true);
                 pl.ProcessDie();
             }
 
@@ -216,18 +205,6 @@ namespace Assets
             m_Players = null;
             m_TimeToStart = s_TimeToStart;
             m_State = ServerStateEnum.Prepare;
-        }
-
-        private static Segment[] CreateWalls(float size)
-        {
-            var walls = new Segment[4];
-            for (var i = 0; i < 4; i++)
-            {
-                walls[i] = new Segment();
-                walls[i].VecStart = new Vector3(s_Walls[i, 0] * size - size / 2, s_Walls[i, 1] * size - size / 2);
-                walls[i].VecDirection = new Vector3(s_Walls[i, 2] * size, s_Walls[i, 3] * size);
-            }
-            return walls;
         }
 
         /// <summary>
