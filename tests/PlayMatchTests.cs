@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Assets;
 using Assets.Code.Game;
 using Assets.Code.Messages;
@@ -67,6 +69,7 @@ public class PlayMatchTests
         Assert.Equal(2, Objects("Trail").Length);
         var trail = Objects("Trail")[0].GetComponent<MeshFilter>().mesh;
         Assert.Equal(30, trail.vertices.Length);
+        Assert.Equal(new Color(0f, 0.1f, 0.9f, 0.6f), trail.colors[0]);
         Assert.Equal(640, OnScreen(motos[0]).x, 1);
         Assert.Equal(360, OnScreen(motos[0]).y, 1);
 
@@ -84,7 +87,7 @@ public class PlayMatchTests
     }
 
     [Fact]
-    public void ALateJoinerWatchesAndTapsSwitchTheWatchedRider()
+    public async Task ALateJoinerWatchesAndTapsSwitchTheWatchedRider()
     {
         var scene = new TestScene();
         scene.JoinHostedRoom(2, JoinGameTests.Props());
@@ -105,6 +108,11 @@ public class PlayMatchTests
         Assert.Contains("Bot1 crashed", scene.Text("Messages"));
         Assert.Single(Objects("Expl"));
         Assert.True(Objects("TempAudio").Single().GetComponent<AudioSource>().isPlaying);
+
+        // Both out and no news from the master until their crashes are over: nobody to watch.
+        FromMaster(scene, new ServerInGameMessage { MsgNumber = 3, Players = new[] { Rider(1, "Host", 0, PlayerStateEnum.Dying), Rider(9, "Bot1", 50, PlayerStateEnum.Dying) } });
+        await Task.Run(() => scene.Seconds(4)).WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Empty(Objects("Trail"));
     }
 
     private static ServerInGameMessage Round(int number, PlayerStateEnum botState)

@@ -450,6 +450,11 @@ namespace Assets
             {
                 camIndex = GetPartCamIndex();
             }
+            // With every rider dead there is none to follow, and the camera stays where it is.
+            if (camIndex < 0)
+            {
+                return;
+            }
 
             ProcessCamSpeed(camIndex);
 
@@ -505,9 +510,10 @@ namespace Assets
 
         private void NextPartCamIndex()
         {
-            if (m_PartCameraIndex < 0)
+            if (m_PartCameraIndex < 0 || m_Players.All(p => p.State == PlayerStateEnum.Die))
             {
-                // The first selection picks the lowest-indexed rider that is not dead.
+                // The first selection picks the lowest-indexed rider that is not dead, and with
+                // every rider dead there is none (-1).
                 m_PartCameraIndex = Array.FindIndex(m_Players, p => p.State != PlayerStateEnum.Die);
             }
             else

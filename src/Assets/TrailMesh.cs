@@ -204,8 +204,8 @@ namespace Assets
 			}
 
 			// Both vertices of the pair get the same colour.
-			Colors[voffset] = new Color((byte)(colorAlphaBlend[ 0 ] * 255), (byte)(colorAlphaBlend[ 1 ] * 255), (byte)(colorAlphaBlend[ 2 ] * 255), (byte)(colorAlphaBlend[ 3 ] * 255));
-			Colors[voffset + 1] = new Color((byte)(colorAlphaBlend[ 0 ] * 255), (byte)(colorAlphaBlend[ 1 ] * 255), (byte)(colorAlphaBlend[ 2 ] * 255), (byte)(colorAlphaBlend[ 3 ] * 255));
+			Colors[voffset] = new Color(colorAlphaBlend[ 0 ], colorAlphaBlend[ 1 ], colorAlphaBlend[ 2 ], colorAlphaBlend[ 3 ]);
+			Colors[voffset + 1] = new Color(colorAlphaBlend[ 0 ], colorAlphaBlend[ 1 ], colorAlphaBlend[ 2 ], colorAlphaBlend[ 3 ]);
 		}
 
 		/// <summary>
