@@ -24,8 +24,9 @@ public class RoomValuesTests
         var stat = new GameStat();
         stat.Stats.Add(new GameStat.PlayerStat { Id = 1, Name = "Ann", Win = 2, Lose = 1 });
         stat.Stats.Add(new GameStat.PlayerStat { Id = 2147483646, Name = "Bot1", Win = 0, Lose = 3 });
+        stat.Stats.Add(new GameStat.PlayerStat { Id = 3, Name = "Dr. Who;2 100%", Win = 1, Lose = 0 });
         photon.SetGameStat(stat);
-        Assert.Equal(new[] { "1 Ann 2 1", "2147483646 Bot1 0 3" }, photon.GetGameStat().Stats.Select(s => s.Id + " " + s.Name + " " + s.Win + " " + s.Lose));
+        Assert.Equal(new[] { "1 Ann 2 1", "2147483646 Bot1 0 3", "3 Dr. Who;2 100% 1 0" }, photon.GetGameStat().Stats.Select(s => s.Id + " " + s.Name + " " + s.Win + " " + s.Lose));
 
         photon.SetGameProps(BotsType.PlayerReplaceBot, ArenaSizeType.Large, SpeedType.Medium);
         var props = photon.GetGameProps();

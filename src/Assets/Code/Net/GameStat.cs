@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -17,8 +18,8 @@ namespace Assets.Code.Net
             foreach (var stat in Stats)
             {
                 // Example: Id 3, Name "Bob", 2 wins, 1 loss gives "3;Bob;2;1." and entries are
-                // joined with no other separator.
-                sb.AppendFormat("{0};{1};{2};{3}.", stat.Id, stat.Name, stat.Win, stat.Lose);
+                // joined with no other separator. A '%', '.' or ';' in the name is %-escaped.
+                sb.AppendFormat("{0};{1};{2};{3}.", stat.Id, stat.Name.Replace("%", "%25").Replace(".", "%2E").Replace(";", "%3B"), stat.Win, stat.Lose);
             }
             return sb.ToString();
         }
@@ -41,7 +42,7 @@ namespace Assets.Code.Net
                 var subSubVals = subVal.Split(';');
 
                 stat.Id = int.Parse(subSubVals[0]);
-                stat.Name = subSubVals[1];
+                stat.Name = Uri.UnescapeDataString(subSubVals[1]);
                 stat.Win = int.Parse(subSubVals[2]);
                 stat.Lose = int.Parse(subSubVals[3]);
             }
