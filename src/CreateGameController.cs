@@ -79,8 +79,7 @@ public class CreateGameController : MonoBehaviour
             }
             else
             {
-                // The default is used as an item index, which matches the enum value only when the
-                // items are listed in enum order.
+                // The default is an item index, as InitComboByEnum finds it.
                 ctr.SelectedIndex = def;    
             }
 
@@ -111,7 +110,8 @@ public class CreateGameController : MonoBehaviour
         }
         ctr.AddItems(items.ToArray());
         
-        RestoreCombo(ctr, eType, key, def);
+        // The default enum value is looked up by tag, since the item indexes are shifted.
+        RestoreCombo(ctr, eType, key, Array.FindIndex(ctr.Items, i => i.Tag.Equals(Enum.ToObject(eType, def))));
     }
 
     private void Create()
@@ -126,7 +126,8 @@ public class CreateGameController : MonoBehaviour
             m_Speed = (SpeedType)ComboSpeed.Items[ComboSpeed.SelectedIndex].Tag;
             m_BotsType = (BotsType)ComboBots.Items[ComboBots.SelectedIndex].Tag;
 
-            // Subscribes before creating the room; the handler removes itself once it has run.
+            // Subscribes once before creating the room; the handler removes itself once it has run.
+            PhotonMy.JoinGameHandler -= JoinGameHandler;
             PhotonMy.JoinGameHandler += JoinGameHandler;
             // The slider value is truncated to a whole number and becomes the room's player limit.
             PhotonMy.CreateGame(name, (int)pCount,

@@ -49,6 +49,8 @@ public class CreateGameTests
         var scene = new TestScene();
         scene.Frames(1);
         scene.Click("Create");
+        var speed = scene.Find<ComboBox>("Speed");
+        Assert.Equal(SpeedType.Medium, speed.Items[speed.SelectedIndex].Tag);
         scene.Click("CreateGame");
         Assert.Contains("No connection to the server. Check your Internet connection.", scene.Text("Messages"));
 

@@ -232,9 +232,9 @@ public class RulesTests
         PlayerPrefs.SetString("KeyBots", "Bots");
         scene.Click("Create");
 
-        // Each box takes its default item index, as with nothing saved.
-        Assert.Equal(1, scene.Find<ComboBox>("Speed").SelectedIndex);
-        Assert.Equal(1, scene.Find<ComboBox>("Size").SelectedIndex);
+        // Each box takes its default item (Medium, Medium, NoBots), as with nothing saved.
+        Assert.Equal(2, scene.Find<ComboBox>("Speed").SelectedIndex);
+        Assert.Equal(2, scene.Find<ComboBox>("Size").SelectedIndex);
         Assert.Equal(0, scene.Find<ComboBox>("Bots").SelectedIndex);
         scene.Click("CreateGame");
         scene.Frames(3);
