@@ -84,9 +84,9 @@ public class GamesTableViewDataSource : MonoBehaviour, ITableViewDataSource
         var selectable = (GamesCellSelectable) sender;
         var cell = selectable.gameObject.GetComponent<GamesCell>();
         var ind = m_CellIndMap[cell];
-        if (m_SelectedIndex != -1)
+        if (m_SelectedIndex != -1 && m_IndCellMap.ContainsKey(m_SelectedIndex))
         {
-            // Clears the highlight on the cell last mapped to the old row.
+            // Clears the highlight on the cell last mapped to the old row, if it has one.
             m_IndCellMap[m_SelectedIndex].IsSelected = false;
         }
         m_SelectedIndex = ind;
@@ -103,6 +103,10 @@ public class GamesTableViewDataSource : MonoBehaviour, ITableViewDataSource
     /// </summary>
     public void Select(int ind)
     {
+        if (m_SelectedIndex != -1 && m_IndCellMap.ContainsKey(m_SelectedIndex))
+        {
+            m_IndCellMap[m_SelectedIndex].IsSelected = false;
+        }
         m_SelectedIndex = ind;
         if (m_IndCellMap.ContainsKey(ind))
         {
