@@ -78,8 +78,8 @@ public static class Program
                     Find<Slider>(c[1]).value = float.Parse(c[2], CultureInfo.InvariantCulture);
                     break;
                 case "toggle":
-                    var sw = Find<Switch>(c[1]);
-                    sw.isOn = !sw.isOn;
+                    var toggle = Find<Toggle>(c[1]);
+                    toggle.isOn = !toggle.isOn;
                     break;
                 case "row":
                     Find<Tacticsoft.TableView>("GamesTable").transform.GetChild(int.Parse(c[1]))
@@ -166,7 +166,7 @@ public static class Program
         var input = go.GetComponent<InputField>();
         var combo = go.GetComponent<ComboBox>();
         var slider = go.GetComponent<Slider>();
-        var sw = go.GetComponent<Switch>();
+        var toggle = go.GetComponent<Toggle>();
         var image = go.GetComponent<Image>();
         var button = go.GetComponent<Button>();
         var mesh = go.GetComponent<MeshFilter>();
@@ -175,7 +175,7 @@ public static class Program
         if (input != null) sb.Append(": [").Append(input.text).Append(']');
         if (combo != null && combo.SelectedIndex >= 0) sb.Append(": ").Append(combo.Items[combo.SelectedIndex].Caption);
         if (slider != null) sb.Append(": ").Append(slider.value);
-        if (sw != null) sb.Append(sw.isOn ? ": on" : ": off");
+        if (toggle != null) sb.Append(toggle.isOn ? ": on" : ": off");
         if (image != null) sb.Append(" colour ").Append(image.color);
         if (button != null && !button.enabled) sb.Append(" (disabled)");
         if (mesh != null) sb.Append(", ").Append(mesh.mesh.vertexCount).Append(" vertices");

@@ -81,7 +81,7 @@ public static class Scene
         // The settings screen.
         var settingsScreen = NewScreen(canvas, "SettingsScreen");
         settings.InputPlayerName = Add<InputField>(settingsScreen, "PlayerName");
-        settings.SoundToggle = Add<Switch>(settingsScreen, "Sound");
+        settings.SoundToggle = Add<Toggle>(settingsScreen, "Sound");
         settings.RegionCombo = Add<ComboBox>(settingsScreen, "Region");
         settings.BackButton = Add<Button>(settingsScreen, "SettingsBack");
         settings.PhotonMy = photon;

@@ -16,7 +16,7 @@ public class SettingsScreenController : MonoBehaviour
 
     public InputField InputPlayerName;
     public Button BackButton;
-    public UnityEngine.UI.Switch SoundToggle;
+    public UnityEngine.UI.Toggle SoundToggle;
     public ComboBox RegionCombo;
     public Dictionary<string, string> RegionsNameMap = new Dictionary<string, string>()
                                                        {

@@ -16,7 +16,7 @@ public class SettingsTests
         var name = scene.Find<InputField>("PlayerName");
         Assert.Equal(PhotonNetwork.playerName, name.text);
 
-        scene.Find<Switch>("Sound").isOn = false;
+        scene.Find<Toggle>("Sound").isOn = false;
         scene.Find<ComboBox>("Region").SelectedIndex = 5;
         scene.Frames(5);
         Assert.Equal(1, PlayerPrefs.GetInt("KeySound"));

@@ -142,9 +142,9 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// The on/off switch of the settings screen.
+    /// The on/off toggle of the settings screen.
     /// </summary>
-    public class Switch : Selectable
+    public class Toggle : Selectable
     {
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
         private bool m_IsOn;
