@@ -105,10 +105,10 @@ public class ComputerAi {
         if (m_Current - m_AiTime[player] < s_MinTurnTime[s_TurnTimeLevel])
             return;
         CalculateDistances(player);
-        var temp = GetClosestOpponent(player);
+        var opponent = GetClosestOpponent(player);
         // Fall back to plain wall avoidance if there is no live opponent, if the nearest one is
         // more than 48 away (Manhattan), or if a wall ahead is nearer than that opponent.
-        if (temp == -1 || m_Distance > 48 || m_Front < m_Distance)
+        if (opponent == -1 || m_Distance > 48 || m_Front < m_Distance)
             DoComputerSimple(player, target);
         else
             DoComputerActive(player, target);

@@ -107,8 +107,8 @@ public class MenuSlideController : MonoBehaviour
     void OnLeftMatch()
     {
         ReturnClick();
-        gameObject.GetComponent<ServerGameState>().LeaveMath();
-        gameObject.GetComponent<ClientGameState>().LeaveMath();
+        gameObject.GetComponent<ServerGameState>().LeaveMatch();
+        gameObject.GetComponent<ClientGameState>().LeaveMatch();
         ShowScreen(JoinScreeen);
         m_MenuState = MenuState.MainMenu;
     }
@@ -126,7 +126,7 @@ public class MenuSlideController : MonoBehaviour
 
     void LeaveButtonClick()
     {
-        PhotonMy.LeaveMath();
+        PhotonMy.LeaveMatch();
     }
 
     void ExitButtonClick()

@@ -75,7 +75,7 @@ public class PhotonMy : MonoBehaviour
         // Returns white when the property has not been set yet.
         if (arr == null || arr == String.Empty) return Color.white;
 
-        return FloatAttToColor((float[]) arr);
+        return FloatArrToColor((float[]) arr);
     }
 
     private float[] ColorToFloatArr(Color c)
@@ -89,7 +89,7 @@ public class PhotonMy : MonoBehaviour
         return arr;
     }
 
-    private Color FloatAttToColor(float[] arr)
+    private Color FloatArrToColor(float[] arr)
     {
         var c = new Color();
         for (int i = 0; i < 4; i++)
@@ -191,7 +191,7 @@ public class PhotonMy : MonoBehaviour
         PhotonNetwork.Disconnect();
     }
 
-    public void LeaveMath()
+    public void LeaveMatch()
     {
         PhotonNetwork.LeaveRoom();
     }

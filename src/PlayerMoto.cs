@@ -214,9 +214,9 @@ public class PlayerMoto {
         foreach (var player in players) {
             for (var j = 0; j <= player.TrailOffset; j++) {
                 var trail = player.Trails[j];
-                var distTotray = GetDist(trail, Trails[TrailOffset]);
-                if (distTotray < minDist)
-                    minDist = distTotray;
+                var distToTrail = GetDist(trail, Trails[TrailOffset]);
+                if (distToTrail < minDist)
+                    minDist = distToTrail;
             }
         }
 

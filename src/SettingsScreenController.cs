@@ -46,7 +46,7 @@ public class SettingsScreenController : MonoBehaviour
         // Sound is stored inverted: 0 means on, so a missing key defaults to sound on.
         var isSound = PlayerPrefs.GetInt(KeySound) == 0;
         SoundToggle.isOn = isSound;
-        SoundToggle.onValueChanged.AddListener(OnSoundShange);
+        SoundToggle.onValueChanged.AddListener(OnSoundChange);
 
 
         RegionCombo.ClearItems();
@@ -82,7 +82,7 @@ public class SettingsScreenController : MonoBehaviour
         PhotonMy.ConnectToPhoton();
     }
 
-    void OnSoundShange(bool arg)
+    void OnSoundChange(bool arg)
     {
         PlayerPrefs.SetInt(KeySound, arg ? 0 : 1);
     }

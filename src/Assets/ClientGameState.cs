@@ -79,7 +79,7 @@ namespace Assets
             }
         }
 
-        public void LeaveMath()
+        public void LeaveMatch()
         {
             m_GameState = ClientStateEnum.NotInGame;
             DestroyLevel(true);
@@ -167,16 +167,16 @@ namespace Assets
                 {0.0f, 1.0f, 0.0f, -1.0f},
             };
 
-            float X_Mining = Prefs.Size;
-            float Z_Mining = Prefs.Size;
+            float sizeX = Prefs.Size;
+            float sizeZ = Prefs.Size;
             Walls = new Segment[4];
             for (var i = 0; i < 4; i++)
             {
                 Walls[i] = new Segment();
-                Walls[i].VecStart[0] = walls[i, 0] * X_Mining - X_Mining/2;
-                Walls[i].VecStart[1] = walls[i, 1] * Z_Mining - Z_Mining/2;
-                Walls[i].VecDirection[0] = walls[i, 2] * X_Mining;
-                Walls[i].VecDirection[1] = walls[i, 3] * Z_Mining;
+                Walls[i].VecStart[0] = walls[i, 0] * sizeX - sizeX/2;
+                Walls[i].VecStart[1] = walls[i, 1] * sizeZ - sizeZ/2;
+                Walls[i].VecDirection[0] = walls[i, 2] * sizeX;
+                Walls[i].VecDirection[1] = walls[i, 3] * sizeZ;
             }
         }
 

@@ -61,7 +61,7 @@ namespace Assets
             m_State = ServerStateEnum.Prepare;
         }
 
-        public void LeaveMath()
+        public void LeaveMatch()
         {
             m_State = ServerStateEnum.NotInGame;
             m_Players = null;
@@ -248,7 +248,7 @@ namespace Assets
             }
             else if (m_State != ServerStateEnum.NotInGame)
             {
-                LeaveMath();
+                LeaveMatch();
             }
         }
 
