@@ -58,7 +58,7 @@ public class CreateGameController : MonoBehaviour
         InitComboByEnum(ComboSize, typeof(ArenaSizeType), KeySize, (int)ArenaSizeType.Medium);
         InitComboByEnum(ComboBots, typeof(BotsType), KeyBots, (int)BotsType.NoBots);
 
-        InputName.text = string.Format("game" + ValsHelper.GetRandName(5));
+        InputName.text = "game" + ValsHelper.GetRandName(5);
 
         // GetInt returns 0 when nothing is saved, and a value outside the slider range is ignored.
         var plCount = PlayerPrefs.GetInt(KeyPlCount);

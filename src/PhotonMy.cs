@@ -386,12 +386,12 @@ public class PhotonMy : MonoBehaviour
             h.Add(prop.Key, prop.Value);
         }
         // Every custom property key is listed for the lobby so room lists can show the settings.
-        bool res = PhotonNetwork.CreateRoom(name, new RoomOptions { isOpen = true, isVisible = true, maxPlayers = (byte)mPlayers, customRoomProperties = h, customRoomPropertiesForLobby = props.Keys.ToArray()}, new TypedLobby());
+        PhotonNetwork.CreateRoom(name, new RoomOptions { isOpen = true, isVisible = true, maxPlayers = (byte)mPlayers, customRoomProperties = h, customRoomPropertiesForLobby = props.Keys.ToArray()}, new TypedLobby());
     }
 
     public void JoinGame(string name)
     {
-        bool res = PhotonNetwork.JoinRoom(name);
+        PhotonNetwork.JoinRoom(name);
     }
 
     public RoomInfo[] GetGames()

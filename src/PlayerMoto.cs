@@ -275,9 +275,9 @@ public class PlayerMoto {
         {
             float deltaT = curTime * Speed;
             Trails[TrailOffset].VecDirection[0] += 
-                ((float) deltaT * DirsX [Direction]);
+                (deltaT * DirsX [Direction]);
             Trails[TrailOffset].VecDirection[1] += 
-                ((float) deltaT * DirsY [Direction]);
+                (deltaT * DirsY [Direction]);
 
             if (doCrashTest)
             {

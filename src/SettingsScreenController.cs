@@ -56,7 +56,7 @@ public class SettingsScreenController : MonoBehaviour
         // The first map entry is added twice, so the list holds seven items with "Best region" at
         // index 0 and 1.
         lst.Add(new ComboBoxItem(first.Key) {Tag = first.Value});
-        lst.AddRange(RegionsNameMap.Select(pair => (object) new ComboBoxItem(pair.Key) {Tag = pair.Value}));
+        lst.AddRange(RegionsNameMap.Select(pair => new ComboBoxItem(pair.Key) {Tag = pair.Value}));
         RegionCombo.AddItems(lst.ToArray());
         var regSave = PlayerPrefs.GetString(KeyRegion, RegionsBest);
         // An unknown saved region falls back to item 0.

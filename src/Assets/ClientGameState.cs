@@ -187,7 +187,6 @@ namespace Assets
             m_Prefs = null;
             InitWalls();
             var Size = Prefs.Size;
-            var tmpColor = PhotonMy.GetLevelColor();
             m_FloorObj = MeshHelper.CreatePlane(new Vector3(-Size/2, -1, -Size/2),
                                                 new Vector3(Size, 0, 0),
                                                 new Vector3(0, 0, Size), FloorMat);
@@ -308,7 +307,7 @@ namespace Assets
                 // rider instead.
                 if (OwnPlayerInd >= 0 && m_Players[OwnPlayerInd].State == PlayerStateEnum.Live)
                 {
-                    byte dir = inputMousePos.x > Screen.width / 2 ? (byte)PlayerMoto.TurnRight : (byte)PlayerMoto.TurnLeft;
+                    var dir = inputMousePos.x > Screen.width / 2 ? PlayerMoto.TurnRight : PlayerMoto.TurnLeft;
 
                     DoTurn(dir);
                 }

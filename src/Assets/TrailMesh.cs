@@ -184,7 +184,6 @@ namespace Assets
 
 		private void StoreColor(int offset, MeshColourType colourType)
 		{
-			int voffset = offset;
 
 			float[] brightAlpha = { 1f, 1f, 1f, 1f };
 			float[] colorAlphaBlend = new float[ 4 ];
@@ -204,8 +203,8 @@ namespace Assets
 			}
 
 			// Both vertices of the pair get the same colour.
-			Colors[voffset] = new Color(colorAlphaBlend[ 0 ], colorAlphaBlend[ 1 ], colorAlphaBlend[ 2 ], colorAlphaBlend[ 3 ]);
-			Colors[voffset + 1] = new Color(colorAlphaBlend[ 0 ], colorAlphaBlend[ 1 ], colorAlphaBlend[ 2 ], colorAlphaBlend[ 3 ]);
+			Colors[offset] = new Color(colorAlphaBlend[ 0 ], colorAlphaBlend[ 1 ], colorAlphaBlend[ 2 ], colorAlphaBlend[ 3 ]);
+			Colors[offset + 1] = new Color(colorAlphaBlend[ 0 ], colorAlphaBlend[ 1 ], colorAlphaBlend[ 2 ], colorAlphaBlend[ 3 ]);
 		}
 
 		/// <summary>
@@ -255,9 +254,7 @@ namespace Assets
 		{
 			// CmpDir is false only when both X components are zero and at least one Y component is
 			// not.
-			bool ret = (s1.VecDirection[0] != 0) || (s2.VecDirection[0] != 0) || ((s1.VecDirection[1] == 0) && (s2.VecDirection[1] == 0));
-			
-			return ret;
+			return (s1.VecDirection[0] != 0) || (s2.VecDirection[0] != 0) || ((s1.VecDirection[1] == 0) && (s2.VecDirection[1] == 0));
 		}
 
 		/// <summary>
@@ -291,18 +288,17 @@ namespace Assets
 		/// </summary>
 		private void StoreVertex(int offset, Segment s, float t, float fFloor, float fTop, float fSegLength, float fTotalLength)
 		{
-			int voffset = offset;
 			// Segments with no X component take the +X normal, all others take +Z.
 			int i = ((s.VecDirection[0] == 0) ? 0 : 2);
 			float decalDown = fTotalLength/s_DecalWidth - Mathf.Floor(fTotalLength/s_DecalWidth);
 			Vector3 v = new Vector3(s.VecStart[0] + t*s.VecDirection[0], fFloor, s.VecStart[1] + t*s.VecDirection[1]);
 
-			Uv[voffset] = new Vector2(decalDown + t*fSegLength/s_DecalWidth, 0);
+			Uv[offset] = new Vector2(decalDown + t*fSegLength/s_DecalWidth, 0);
 			Vertices[offset] = v;
 			Normals[offset] = s_NormalsC[i];
 
 			v[1] = fTop;
-			Uv[voffset + 1] = new Vector2(decalDown + t*fSegLength/s_DecalWidth, 1);
+			Uv[offset + 1] = new Vector2(decalDown + t*fSegLength/s_DecalWidth, 1);
 			Vertices[offset + 1] = v;
 			Normals[offset + 1] = s_NormalsC[i];
 		}
