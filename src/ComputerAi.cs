@@ -75,12 +75,12 @@ public class ComputerAi {
 
     // Computer AI - persistent increments
     //
-    private static readonly int[] m_Diff = new int[6];
+    private static readonly int[] m_Diff = new int[Preferences.MaxPlayers];
     /// <summary>
     /// m_Diff is the net turn count (+1 per left turn, -1 per right turn) and m_AiTime is the time
     /// of the last bot turn. Both hold six slots, so player numbers must be 0..5.
     /// </summary>
-    private static readonly long[] m_AiTime = new long[6];
+    private static readonly long[] m_AiTime = new long[Preferences.MaxPlayers];
 
     /// <summary>
     /// Row is the sector 0..7 from DoComputerActive, column is the relative heading 0..3. Cell
@@ -274,10 +274,10 @@ public class ComputerAi {
     private void CalculateDistances(int player) {
         int i;
         var localDirection = m_Players[player].Direction; // for efficiency
-        // Adding 3 mod 4 is the same left step that PlayerMoto.TurnLeft applies, and it never goes
+        // Adding TurnLeft mod 4 is the left step that PlayerMoto.DoTurn takes, and it never goes
         // negative.
-        var dirLeft = (localDirection + 3) % 4; // for efficiency
-        var dirRight = (localDirection + 1) % 4; // for efficiency
+        var dirLeft = (localDirection + PlayerMoto.TurnLeft) % 4; // for efficiency
+        var dirRight = (localDirection + PlayerMoto.TurnRight) % 4; // for efficiency
         Segment[] relDirection = new Segment[s_Max];
         var rayLength = new float[s_Max];
         var reach = new float[s_Max];

@@ -64,7 +64,7 @@ namespace Assets
 		/// s_Dists is indexed by the dist argument of GetSegmentEndX and GetSegmentEndY. It gives
 		/// how many bow units to step back from the head.
 		/// </summary>
-		private static readonly float[] s_Dists = {0.85f, 2.0f, 0.4f, 0.0f};
+		private static readonly float[] s_Dists = {s_BowDist2, s_BowDist3, s_BowDist1, 0.0f};
 
 		private void DublicateForNormals(int Size)
 		{
