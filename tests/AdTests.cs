@@ -2,7 +2,7 @@ using GoogleMobileAds.Api;
 using Xunit;
 
 /// <summary>
-/// Job 11: the interstitial ad shows once the match begins, and only once.
+/// The interstitial ad shows once the match begins, and only once.
 /// </summary>
 public class AdTests
 {

@@ -2,7 +2,7 @@ using System.Threading;
 using Xunit;
 
 /// <summary>
-/// Job 13: more than 10 seconds without a frame while connected disconnects, then the game reconnects.
+/// More than 10 seconds without a frame while connected disconnects, then the game reconnects.
 /// </summary>
 public class BackgroundTests
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 1: connecting to Photon, the player's name, reconnecting.
+/// Connecting to Photon, the player's name, reconnecting.
 /// </summary>
 public class ConnectTests
 {

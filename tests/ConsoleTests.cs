@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10: the debug console: debug text, console rows, the red test moto.
+/// The debug console: debug text, console rows, the red test moto.
 /// </summary>
 public class ConsoleTests
 {

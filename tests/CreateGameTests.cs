@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 3: the create screen and the room it makes.
+/// The create screen and the room it makes.
 /// </summary>
 public class CreateGameTests
 {

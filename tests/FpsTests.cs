@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 12: the frame time label.
+/// The frame time label.
 /// </summary>
 public class FpsTests
 {

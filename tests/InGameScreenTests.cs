@@ -5,7 +5,7 @@ using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
-/// Job 7: the in-game screen (lights, notes, stats table) and the in-game menu.
+/// The in-game screen (lights, notes, stats table) and the in-game menu.
 /// </summary>
 public class InGameScreenTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
-/// Job 4: the room list and joining a room.
+/// The room list and joining a room.
 /// </summary>
 public class JoinGameTests
 {

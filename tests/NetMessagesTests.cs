@@ -9,7 +9,7 @@ using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
-/// Job 8: the server's messages go through the Photon stream to the clients; a non-master's turn goes to the master by RPC.
+/// The server's messages go through the Photon stream to the clients; a non-master's turn goes to the master by RPC.
 /// </summary>
 public class NetMessagesTests
 {

@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// Job 9: a note shows for 5 seconds, then goes.
+/// A note shows for 5 seconds, then goes.
 /// </summary>
 public class NotesTests
 {

@@ -10,7 +10,7 @@ using Player = Assets.ServerInGameMessage.ServerPlayerData;
 using Position = Assets.ServerInGameMessage.Position;
 
 /// <summary>
-/// Job 6: what every client shows of a round: arena, riders, trails, camera, taps, crashes.
+/// What every client shows of a round: arena, riders, trails, camera, taps, crashes.
 /// </summary>
 public class PlayMatchTests
 {

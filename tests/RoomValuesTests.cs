@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 14: the level colour, game stats and game properties, set and read back through the room.
+/// The level colour, game stats and game properties, set and read back through the room.
 /// </summary>
 public class RoomValuesTests
 {

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on (issue 10), one test a rule group.
+/// The rules the game rests on, one test a rule group.
 /// </summary>
 public class RulesTests
 {

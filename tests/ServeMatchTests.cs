@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 5: the master client serves the match (countdown, round, crashes, winner, stats).
+/// The master client serves the match (countdown, round, crashes, winner, stats).
 /// </summary>
 public class ServeMatchTests
 {

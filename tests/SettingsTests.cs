@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 2: the settings screen (name, sound, region).
+/// The settings screen (name, sound, region).
 /// </summary>
 public class SettingsTests
 {
