@@ -73,7 +73,7 @@ public class PlayerMoto {
 
     public List<Segment> Trails = new List<Segment>();
 
-    public Assets.Code.Game.PlayerStateEnum State = Assets.Code.Game.PlayerStateEnum.Live;
+    public PlayerStateEnum State = PlayerStateEnum.Live;
 
     public float DieTimer = 3.0f;
 
@@ -82,12 +82,12 @@ public class PlayerMoto {
     /// </summary>
     public void ProcessDie()
     {
-        if (State == Assets.Code.Game.PlayerStateEnum.Dying)
+        if (State == PlayerStateEnum.Dying)
         {
             DieTimer -= Time.deltaTime;
             if (DieTimer < 0)
             {
-                State = Assets.Code.Game.PlayerStateEnum.Die;
+                State = PlayerStateEnum.Die;
             }
         }
     }
@@ -222,7 +222,7 @@ public class PlayerMoto {
 
         IsAccelerate = minDist < s_DistanceAccelerate;
 
-        if (State != Assets.Code.Game.PlayerStateEnum.Live)
+        if (State != PlayerStateEnum.Live)
             return;
         if (IsAccelerate) {
             if (Speed <= m_Prefs.Speed * 2)
@@ -271,7 +271,7 @@ public class PlayerMoto {
     /// </summary>
     public void DoMovement(Segment[] walls, PlayerMoto[] players, bool doCrashTest) {
         float curTime = Time.deltaTime;
-        if (State == Assets.Code.Game.PlayerStateEnum.Live)
+        if (State == PlayerStateEnum.Live)
         {
             float deltaT = curTime * Speed;
             Trails[TrailOffset].VecDirection[0] += 
@@ -288,7 +288,7 @@ public class PlayerMoto {
     }
 
     public void ComputeHeight(float dt) {
-        if (State == Assets.Code.Game.PlayerStateEnum.Dying && TrailHeight > 0)
+        if (State == PlayerStateEnum.Dying && TrailHeight > 0)
             TrailHeight -= dt * MaxTrailHeight;
     }
 
@@ -316,7 +316,7 @@ public class PlayerMoto {
     public void Crash()
     {
         Speed = 0;
-        State = Assets.Code.Game.PlayerStateEnum.Dying;
+        State = PlayerStateEnum.Dying;
     }
 
     private void DoCrashTestPlayer(PlayerMoto[] players) {
@@ -325,7 +325,7 @@ public class PlayerMoto {
         // player collision
         //
         for (var i = 0; i < players.Length; i++) {
-            if (players[i].State != Assets.Code.Game.PlayerStateEnum.Live) continue;
+            if (players[i].State != PlayerStateEnum.Live) continue;
             for (var j = 0; j < players[i].TrailOffset + 1; j++) {
                 // The rider's own current segment and the one before it share a corner, so they
                 // are always skipped.
