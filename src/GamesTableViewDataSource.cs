@@ -83,18 +83,8 @@ public class GamesTableViewDataSource : MonoBehaviour, ITableViewDataSource
     {
         var selectable = (GamesCellSelectable) sender;
         var cell = selectable.gameObject.GetComponent<GamesCell>();
-        var ind = m_CellIndMap[cell];
-        if (m_SelectedIndex != -1 && m_IndCellMap.ContainsKey(m_SelectedIndex))
-        {
-            // Clears the highlight on the cell last mapped to the old row, if it has one.
-            m_IndCellMap[m_SelectedIndex].IsSelected = false;
-        }
-        m_SelectedIndex = ind;
-        cell.IsSelected = true;
-        if (Selected != null)
-        {
-            Selected.Invoke(this, new EventArgs());
-        }
+        // The cell is mapped to the row it shows, so selecting that row highlights this cell.
+        Select(m_CellIndMap[cell]);
     }
 
     /// <summary>
@@ -105,6 +95,7 @@ public class GamesTableViewDataSource : MonoBehaviour, ITableViewDataSource
     {
         if (m_SelectedIndex != -1 && m_IndCellMap.ContainsKey(m_SelectedIndex))
         {
+            // Clears the highlight on the cell last mapped to the old row, if it has one.
             m_IndCellMap[m_SelectedIndex].IsSelected = false;
         }
         m_SelectedIndex = ind;
