@@ -88,9 +88,10 @@ namespace Assets
 
         private void DoPrepare()
         {
-            // The riders are made as the round would make them, bots included, to see whether
-            // there are enough for a race.
-            var isReady = CreateRiders().Count >= 2;
+            // The riders are made each frame, bots included, to see whether there are enough for
+            // a race; the last ones made start the round.
+            var riders = CreateRiders();
+            var isReady = riders.Count >= 2;
             m_TimeToStart = isReady ? m_TimeToStart - Time.deltaTime : s_TimeToStart;
 
             SendToClients(new ServerPrepareGameMessage
@@ -105,7 +106,7 @@ namespace Assets
             {
                 // The colour is set before the round's first message, which makes clients apply it.
                 PhotonMy.SetLevelColor(s_LevelColors[Random.Range(0, s_LevelColors.Length)]);
-                m_Players = CreateRiders();
+                m_Players = riders;
                 m_State = ServerStateEnum.InGame;
             }
         }
